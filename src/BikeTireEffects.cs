@@ -81,9 +81,6 @@ public class BikeTireEffects : MonoBehaviour
 				{
 					// Update the activate skid time
 					isAnyTiresSkidding = true;
-					// This is added once per skidding wheel, so two skidding wheels add 2 * dt per
-					// frame.
-					activeBikeSkidTime += dt;
 
 					// calculate the direction of the wheel according to bike rigidbody velocity
 					// to compensate bike rigidbody "skidding"
@@ -100,10 +97,7 @@ public class BikeTireEffects : MonoBehaviour
 			}
 		}
 
-		// Reset the active skid time
-		if( !isAnyTiresSkidding )
-		{
-			activeBikeSkidTime = 0.0f;
-		}
+		// Grow the active skid time once per frame in which any wheel skidded, else reset it
+		activeBikeSkidTime = isAnyTiresSkidding ? activeBikeSkidTime + dt : 0.0f;
 	}
 }

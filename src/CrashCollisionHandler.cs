@@ -29,13 +29,24 @@ public class CrashCollisionHandler : MonoBehaviour
 		}
 
 		// For example, speed 10 and dt 0.02 give 0.3, which clamps to 0.15.
-		VehicleManager.Instance.DamageVehicle( Angle, Mathf.Clamp( (SelfBikeAnimation.CrashVelocity.magnitude * 1.5f * Time.deltaTime), 0.0f, 0.15f ), true );
+		VehicleManager.Instance.DamageVehicle( Angle, Mathf.Clamp( (SelfBikeAnimation.BikeRigidbody.velocity.magnitude * 1.5f * Time.deltaTime), 0.0f, 0.15f ), true );
 
 		// PlayerWontFallOff surfaces cause damage but never a crash. PlayerEasierFallOff is passed
 		// on as a flag.
 		if( !CollisionData.collider.CompareTag( "PlayerWontFallOff" ) )
 		{
 			SelfBikeAnimation.OnBikeCrash( CollisionData, CollisionData.collider.CompareTag( "PlayerEasierFallOff" ) );
+		}
+	}
+
+	void OnTriggerEnter( Collider CollisionData )
+	{
+		Collider PotentialCollider = CollisionData.GetComponent<Collider>();
+		string colliderLayerName = LayerMask.LayerToName( PotentialCollider.gameObject.layer );
+		// Same filter as OnTriggerExit, so every counted contact is also uncounted.
+		if( ( colliderLayerName != "Player" ) && ( colliderLayerName != "Bike" ) )
+		{
+			TotalWorldCollisions++;
 		}
 	}
 

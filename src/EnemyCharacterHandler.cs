@@ -581,7 +581,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 			// when horizontal motion is small and vertical motion is large.
 			if (vector.z >= 0.1f)
 			{
-				this.SetAnimation((!this.Data.IsCrouched) ? ((!this.Data.HasDoneInitialWeaponPullOut) ? "run_03" : "run_02") : "crouched_walk_02", this.Data.CurrentMovementSpeed / 8f, EnemyCharacterHandler.BodySection.All, string.Empty);
+				this.SetAnimation((!this.Data.IsCrouched) ? ((!this.Data.HasDoneInitialWeaponPullOut) ? "run_03" : "run_02") : "crouch_walk_02", this.Data.CurrentMovementSpeed / 8f, EnemyCharacterHandler.BodySection.All, string.Empty);
 			}
 			else if (vector.z <= -0.1f)
 			{

@@ -16,9 +16,9 @@ public class LimitTreeRenderDistance : MonoBehaviour
 		if( SelfCamera != null )
 		{
 			float[] LayerCullDistances = new float[32];
-			// A layer named Trees must exist. Otherwise NameToLayer returns -1 and the index
-			// throws.
-			LayerCullDistances[ LayerMask.NameToLayer( "Trees" ) ] = RenderDistance;
+			// The layer named by TreeLayerName must exist. Otherwise NameToLayer returns -1 and the
+			// index throws.
+			LayerCullDistances[ LayerMask.NameToLayer( TreeLayerName ) ] = RenderDistance;
 
 			SelfCamera.layerCullDistances = LayerCullDistances;
 		}

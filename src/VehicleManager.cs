@@ -578,10 +578,10 @@ public class VehicleManager : MonoBehaviour
         else if ((DamageAngle > 250 && DamageAngle < 290) || (DamageAngle > 70 && DamageAngle < 110))
         {
             // Both sides of the bike share one branch and refresh as Left, which also updates the
-            // right-hand UI parts. Example: at 280 degrees, RotationLeft is 0.5 and RotationRight
-            // is 0.125.
+            // right-hand UI parts. Example: at 260 degrees, RotationLeft is 0 and RotationRight
+            // is 0.5.
             float RotationLeft = DamageAngle > 250 && DamageAngle < 290 ? Mathf.InverseLerp(270,290,DamageAngle) : Mathf.InverseLerp(90,70, DamageAngle);
-            float RotationRight = DamageAngle > 250 && DamageAngle < 290 ? Mathf.InverseLerp(270,350,DamageAngle) : Mathf.InverseLerp(90,110, DamageAngle);
+            float RotationRight = DamageAngle > 250 && DamageAngle < 290 ? Mathf.InverseLerp(270,250,DamageAngle) : Mathf.InverseLerp(90,110, DamageAngle);
             Stats.Engine -= ((1f - Stats.FrontWheel) * (1f - Stats.Handlebars) * DamageAmount * RotationLeft / 1.75f);
             Stats.Handlebars -= ( (1 - Stats.FrontWheel) * DamageAmount * RotationLeft);
             Stats.CoolingFan -=  ((1 - Stats.RearWheel) * (1 - Stats.Exhaust) * (1 - Stats.RearBike) * DamageAmount * RotationRight);
@@ -687,9 +687,8 @@ public class VehicleManager : MonoBehaviour
             Stats.RightBumper -= DamageAmount * DamageModifierRight;
             Stats.RLWheel -= ((1f - (Stats.LeftBumper / 2f)) * DamageAmount * DamageModifierLeft);
             Stats.RRWheel -= ((1f - (Stats.RightBumper / 2f)) * DamageAmount * DamageModifierRight);
-            // Exhaust takes full damage at 180 degrees, and less toward either side. At 180 both
-            // modifiers are 0, so the factor is 2 and the exhaust takes double damage.
-            Stats.Exhaust -= DamageAmount * (1f - DamageModifierLeft + (1f - DamageModifierRight));
+            // Exhaust takes full damage at 180 degrees, and less toward either side.
+            Stats.Exhaust -= DamageAmount * (1f - DamageModifierLeft) * (1f - DamageModifierRight);
 
             float Deficit = 0;
             if (Stats.FuelTank < 0)
@@ -1126,14 +1125,6 @@ public class VehicleManager : MonoBehaviour
                                 SaveDataManager.Instance.PlayerAnalytics.HasHadResetVehicleHint = true;
                                 SaveDataManager.Instance.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_Analytics);
                             }
-                        }
-                    }
-                    else
-                    {
-                        TotalTimeNotGrounded = 0; 
-                        if (UITweenManager.Instance.IsTweenGroupActive("ResetVehicle"))
-                        {
-                            UITweenManager.Instance.SetTweenGroupActive("ResetVehicle", false);
                         }
                     }
                 }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class EscortMission
+{
+	public GameObject SpawnedAIVehicle;
+	public AICarAnimation CarAnimation;
+}

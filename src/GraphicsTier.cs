@@ -1,0 +1,5 @@
+public enum GraphicsTier
+{
+	Tier1,
+	Tier2
+}
