@@ -66,9 +66,8 @@ public class GameScene
 		}
 		Vehicles.PlayerSkinMaterials.Add(new Material("PlayerSkin"));
 		Traffic.BurntMaterial = new Material("Burnt");
-		Enemies.TracerPrefab = Child("Tracer", R);
-		Enemies.TracerPrefab.AddComponent<LineRenderer>();
-		Enemies.TracerPrefab.SetActive(false);
+		// Prefabs stay out of the running scene under an inactive holder; their copies are active
+		Enemies.TracerPrefab = Add<LineRenderer>("Tracer", Hidden("Prefabs", R).transform).gameObject;
 
 		// Camera, player on foot, spawn points, the tire marks and the bullet collider
 		Cameras.CameraTransform = Add<Camera>("MainCamera", R).transform;
@@ -151,11 +150,11 @@ public class GameScene
 		Handler.AccelerationRating = 3;
 		Handler.HandlingRating = 3;
 		Handler.StrengthRating = 4;
-		Handler.SelfVehicleAudio.WarningTone = Add<AudioSource>("WarningTone", Data.Container.transform);
-		Handler.SelfVehicleAudio.BurningSound = Add<AudioSource>("BurningSound", Data.Container.transform);
-		Handler.SelfVehicleAudio.StingerSiren = Add<AudioSource>("StingerSiren", Data.Container.transform);
-		Handler.SelfVehicleAudio.WailSiren = Add<AudioSource>("WailSiren", Data.Container.transform);
-		Handler.SelfVehicleAudio.YelpSiren = Add<AudioSource>("YelpSiren", Data.Container.transform);
+		Handler.SelfVehicleAudio.WarningTone = Sound("WarningTone", Data.Container.transform, false);
+		Handler.SelfVehicleAudio.BurningSound = Sound("BurningSound", Data.Container.transform, true);
+		Handler.SelfVehicleAudio.StingerSiren = Sound("StingerSiren", Data.Container.transform, true);
+		Handler.SelfVehicleAudio.WailSiren = Sound("WailSiren", Data.Container.transform, true);
+		Handler.SelfVehicleAudio.YelpSiren = Sound("YelpSiren", Data.Container.transform, true);
 
 		// A placeholder body mesh with a few vertices for the dents
 		Mesh Body = new Mesh();
@@ -198,10 +197,10 @@ public class GameScene
 		Control.AccelerationRating = 4;
 		Control.HandlingRating = 5;
 		Control.StrengthRating = 1;
-		Control.BikeSounds.BurningSound = Add<AudioSource>("BurningSound", T);
-		Control.BikeSounds.StingerSiren = Add<AudioSource>("StingerSiren", T);
-		Control.BikeSounds.WailSiren = Add<AudioSource>("WailSiren", T);
-		Control.BikeSounds.YelpSiren = Add<AudioSource>("YelpSiren", T);
+		Control.BikeSounds.BurningSound = Sound("BurningSound", T, true);
+		Control.BikeSounds.StingerSiren = Sound("StingerSiren", T, true);
+		Control.BikeSounds.WailSiren = Sound("WailSiren", T, true);
+		Control.BikeSounds.YelpSiren = Sound("YelpSiren", T, true);
 		Control.FrontWheel = Add<WheelCollider>("FrontWheel", T);
 		Control.RearWheel = Add<WheelCollider>("RearWheel", T);
 		Control.FrontWheel.isGrounded = true;
@@ -229,8 +228,7 @@ public class GameScene
 		Animation.Pelvis = Pelvis.transform;
 		Animation.PelvisRigidbody = Pelvis.AddComponent<Rigidbody>();
 		Pelvis.AddComponent<BoxCollider>();
-		Animation.CrashSound = Add<AudioSource>("CrashSound", T);
-		Animation.CrashSound.clip = new AudioClip("Crash", 1f);
+		Animation.CrashSound = Sound("CrashSound", T, false);
 		Animation.IKActive = true;
 		Animation.IKPoints = new BikeAnimation.IKPointsClass();
 		Animation.IKPoints.LeftHand = Child("LeftGrip", T).transform;
@@ -352,6 +350,15 @@ public class GameScene
 		Tween = Icon.gameObject.AddComponent<UITweener>();
 		Tween.enabled = false;
 		return Icon;
+	}
+
+	// An audio source with a blank placeholder clip of its name
+	static AudioSource Sound(string Name, Transform Parent, bool Loop)
+	{
+		AudioSource Source = Add<AudioSource>(Name, Parent);
+		Source.clip = new AudioClip(Name, 1f);
+		Source.loop = Loop;
+		return Source;
 	}
 
 	public static GameObject Child(string Name, Transform Parent)
