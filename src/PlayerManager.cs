@@ -4,9 +4,6 @@ public class PlayerManager : MonoBehaviour
 {
 	public static PlayerManager Instance;
 
-	// Cash of a player with nothing saved yet
-	public int StartingCash = 0;
-
 	void Awake()
 	{
 		Instance = (Instance == null) ? this : Instance;
@@ -14,7 +11,7 @@ public class PlayerManager : MonoBehaviour
 
 	public int GetPlayerCash()
 	{
-		return PlayerPrefs.GetInt("PlayerCash", StartingCash);
+		return PlayerPrefs.GetInt("PlayerCash", 0);
 	}
 
 	public void AdjustPlayerCash(int Amount)
