@@ -94,9 +94,7 @@ namespace UnityEngine
 		public void SetIKPositionWeight(AvatarIKGoal goal, float value) => IKPositionWeights[(int)goal] = value;
 		public void SetIKRotationWeight(AvatarIKGoal goal, float value) => IKRotationWeights[(int)goal] = value;
 		public Vector3 GetIKPosition(AvatarIKGoal goal) => IKPositions[(int)goal];
-		public Quaternion GetIKRotation(AvatarIKGoal goal) => IKRotations[(int)goal];
 		public float GetIKPositionWeight(AvatarIKGoal goal) => IKPositionWeights[(int)goal];
-		public float GetIKRotationWeight(AvatarIKGoal goal) => IKRotationWeights[(int)goal];
 
 		internal void Step(float DeltaTime)
 		{

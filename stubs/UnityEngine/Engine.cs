@@ -287,26 +287,18 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Instantiate: a GameObject (or a component's GameObject) is copied with its hierarchy;
-		/// components are copied field by field, with their own gameObject set to the copy. The
-		/// copy's root is named "(Clone)" and goes through Awake/OnEnable like an added object.
+		/// Instantiate: a GameObject is copied with its hierarchy; components are copied field by
+		/// field, with their own gameObject set to the copy. The copy's root is named "(Clone)" and
+		/// goes through Awake/OnEnable like an added object.
 		/// </summary>
-		internal static Object Clone(Object Original, bool Place, Vector3 Position, Quaternion Rotation)
+		internal static GameObject Clone(GameObject Source, Vector3 Position, Quaternion Rotation)
 		{
-			if (Original == null) throw new System.ArgumentException("The Object you want to instantiate is null.");
-			if (!(Original is GameObject) && !(Original is Component))
-			{
-				Object Copy = Original.CloneRaw();
-				Copy.name = Original.name + "(Clone)";
-				return Copy;
-			}
-			GameObject Source = (Original is Component) ? ((Component)Original).gameObject : (GameObject)Original;
 			GameObject Root = CloneHierarchy(Source, null);
 			Root.name = Source.name + "(Clone)";
-			Root.transform.position = Place ? Position : Source.transform.position;
-			Root.transform.rotation = Place ? Rotation : Source.transform.rotation;
+			Root.transform.position = Position;
+			Root.transform.rotation = Rotation;
 			Refresh(Root);
-			return (Original is Component) ? (Object)Root.Components[Source.Components.IndexOf((Component)Original)] : Root;
+			return Root;
 		}
 
 		static GameObject CloneHierarchy(GameObject Source, Transform Parent)
@@ -368,7 +360,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
-		public static float time => (float)Now;
 
 		internal static void Reset()
 		{

@@ -43,14 +43,9 @@ namespace UnityEngine
 			if (!IsNull(obj)) Engine.DestroyLater(obj, t);
 		}
 
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Engine.Clone(original, false, Vector3.zero, Quaternion.identity);
-		}
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return (T)Engine.Clone(original, true, position, rotation);
+			return (T)(Object)Engine.Clone((GameObject)(Object)original, position, rotation);
 		}
 
 		internal Object CloneRaw() => (Object)MemberwiseClone();
@@ -104,12 +99,6 @@ namespace UnityEngine
 		{
 			foreach (Component C in Components) if (type.IsInstanceOfType(C)) return C;
 			return null;
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			T[] Found = GetComponentsInChildren<T>(includeInactive);
-			return Found.Length > 0 ? Found[0] : default(T);
 		}
 
 		// This object and all below it, depth first; inactive objects only when asked
@@ -169,7 +158,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => Owner.GetComponent<T>();
 		public Component GetComponent(System.Type type) => Owner.GetComponent(type);
-		public T GetComponentInChildren<T>(bool includeInactive = false) => Owner.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Owner.GetComponentsInChildren<T>(includeInactive);
 		public void SendMessage(string methodName, object value = null) => Owner.SendMessage(methodName, value);
 
@@ -222,7 +210,6 @@ namespace UnityEngine
 			if (routine != null) Engine.Stop(routine);
 		}
 
-		public void StopAllCoroutines() => Engine.StopAll(this);
 	}
 
 	public class Transform : Component
@@ -316,7 +303,6 @@ namespace UnityEngine
 			return new Vector3(Divide(Unrotated.x, localScale.x), Divide(Unrotated.y, localScale.y), Divide(Unrotated.z, localScale.z));
 		}
 
-		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 		public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
 		static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);

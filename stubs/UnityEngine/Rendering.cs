@@ -80,12 +80,6 @@ namespace UnityEngine
 	{
 		Vector3[] Positions = new Vector3[2];
 
-		public int positionCount
-		{
-			get { return Positions.Length; }
-			set { System.Array.Resize(ref Positions, value); }
-		}
-
 		public void SetPosition(int index, Vector3 position) => Positions[index] = position;
 		public Vector3 GetPosition(int index) => Positions[index];
 
