@@ -32,7 +32,7 @@ public class PoliceMissionManager : MonoBehaviour
 	public MissionTypes ActiveMissionType { get; set; }
 	public int ActiveMissionId { get; set; }
 	public MissionState JobState { get; set; }
-	// Enemies left in the job; set when a job starts
+	// Enemies left in the job; set by StartMission
 	public int EnemiesRemaining { get; set; }
 	public bool IsEscortEnemiesAngryAtPlayer { get; set; }
 	public bool IsInMission { get; set; }
@@ -46,6 +46,44 @@ public class PoliceMissionManager : MonoBehaviour
 	void Awake()
 	{
 		Instance = (Instance == null) ? this : Instance;
+		TotalJobsCompleted = PlayerPrefs.GetInt("TotalJobsCompleted", 0);
+		TotalJobsFailed = PlayerPrefs.GetInt("TotalJobsFailed", 0);
+	}
+
+	/// <summary>
+	/// The job-accept button: MissionObjects is the job's inactive holder of its suspects,
+	/// hostages and AI car. It is activated last, because AICarAnimation.Awake reads the type.
+	/// </summary>
+	public void StartMission(MissionTypes Type, int MissionId, GameObject MissionObjects)
+	{
+		ActiveMissionType = Type;
+		ActiveMissionId = MissionId;
+		JobState = MissionState.InProgress;
+		IsInMission = true;
+		IsEscortEnemiesAngryAtPlayer = false;
+		IsInMissionEndStage = false;
+		TimeSinceLastMission = 0;
+
+		EnemiesRemaining = 0;
+		foreach (EnemyCharacterHandler Enemy in MissionObjects.GetComponentsInChildren<EnemyCharacterHandler>(true))
+		{
+			if (!Enemy.Data.IsHostage)
+			{
+				EnemiesRemaining++;
+			}
+		}
+
+		foreach (AICarAnimation Car in MissionObjects.GetComponentsInChildren<AICarAnimation>(true))
+		{
+			while (EscortMissionData.Count <= MissionId)
+			{
+				EscortMissionData.Add(new EscortMission());
+			}
+			EscortMissionData[MissionId].SpawnedAIVehicle = Car.gameObject;
+			EscortMissionData[MissionId].CarAnimation = Car;
+		}
+
+		MissionObjects.SetActive(true);
 	}
 
 	void Update()
@@ -101,6 +139,7 @@ public class PoliceMissionManager : MonoBehaviour
 			IsInMission = false;
 			IsInMissionEndStage = false;
 			TotalJobsCompleted++;
+			SaveJobTotals();
 			TimeSinceLastMission = 0;
 			IngameMessageManager.Instance.ShowMessage("[b]Job complete![/b] All suspects are down!", 3f);
 		}
@@ -123,11 +162,20 @@ public class PoliceMissionManager : MonoBehaviour
 		IsInMission = false;
 		IsInMissionEndStage = false;
 		TotalJobsFailed++;
+		SaveJobTotals();
 		TimeSinceLastMission = 0;
 		if (ShowMessage)
 		{
 			IngameMessageManager.Instance.ShowMessage(Message, 3f);
 		}
+	}
+
+	// Kept across starts, as the drive distance is
+	private void SaveJobTotals()
+	{
+		PlayerPrefs.SetInt("TotalJobsCompleted", TotalJobsCompleted);
+		PlayerPrefs.SetInt("TotalJobsFailed", TotalJobsFailed);
+		PlayerPrefs.Save();
 	}
 
 	/// <summary>

@@ -153,7 +153,7 @@ public class DamageTests : SceneTest
 		Assert.StartsWith("Tip: [c]Your bike is badly damaged![/c]", Message.text);
 
 		// In a mission no wrench; below 0 it burns down 1/30 a second, fire and sound rising
-		PoliceMissionManager.Instance.IsInMission = true;
+		PoliceMissionManager.Instance.StartMission(PoliceMissionManager.MissionTypes.None, 0, GameScene.Child("Job", Scene.Root.transform));
 		BikeStats.Engine = -0.25f;
 		Engine.Frame();
 		Assert.False(Vehicles.RepairButtonWrench.activeSelf);

@@ -25,20 +25,27 @@ public class EnemyTests : SceneTest
 		EnemyCharacterManager.Instance.TracerPrefab.AddComponent<Tracer>();
 	}
 
-	// An object under an inactive holder: Awake runs when the holder is activated, after the fields are set
-	GameObject Asleep(string Name, Vector3 Position)
+	// A job's holder, inactive until StartMission activates it
+	GameObject NewJob()
 	{
-		GameObject Holder = GameScene.Child(Name + "Holder", Scene.Root.transform);
+		GameObject Holder = GameScene.Child("Job", Scene.Root.transform);
 		Holder.SetActive(false);
-		GameObject Go = GameScene.Child(Name, Holder.transform);
+		return Holder;
+	}
+
+	// An object under an inactive holder (the job's, or its own that is activated once the object
+	// is set up): Awake runs when the holder is activated, after the fields are set
+	GameObject Asleep(string Name, Vector3 Position, GameObject Job)
+	{
+		GameObject Go = GameScene.Child(Name, (Job ?? NewJob()).transform);
 		Go.transform.position = Position;
 		return Go;
 	}
 
 	// The muzzle flash is 1 m up, 0.5 m ahead
-	EnemyCharacterHandler Enemy(Vector3 Position)
+	EnemyCharacterHandler Enemy(Vector3 Position, GameObject Job = null)
 	{
-		GameObject Go = Asleep("Enemy", Position);
+		GameObject Go = Asleep("Enemy", Position, Job);
 		Go.AddComponent<Rigidbody>();
 		Go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = System.Array.ConvertAll(Clips, Name => new AnimationClip { name = Name, length = 0.5f }) };
 		EnemyCharacterHandler E = Go.AddComponent<EnemyCharacterHandler>();
@@ -51,19 +58,19 @@ public class EnemyTests : SceneTest
 		E.PartList.Weapon.Add(GameScene.Child("Pistol", Go.transform));
 		E.PartList.Weapon.Add(GameScene.Child("Rifle", Go.transform));
 		E.Data.Tier = 1;
-		Go.transform.parent.gameObject.SetActive(true);
+		Go.transform.parent.gameObject.SetActive(Job == null);
 		return E;
 	}
 
-	AICarAnimation AICar(Vector3 Position)
+	AICarAnimation AICar(Vector3 Position, GameObject Job = null)
 	{
-		GameObject Go = Asleep("AICar", Position);
+		GameObject Go = Asleep("AICar", Position, Job);
 		Go.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
 		Go.AddComponent<AINavAgent>().Smoke = GameScene.Child("Smoke", Go.transform);
 		Go.GetComponent<AINavAgent>().Smoke.SetActive(false);
 		AICarAnimation Car = Go.AddComponent<AICarAnimation>();
 		Car.SelfVehicle = Go.transform;
-		Go.transform.parent.gameObject.SetActive(true);
+		Go.transform.parent.gameObject.SetActive(Job == null);
 		return Car;
 	}
 
@@ -72,9 +79,10 @@ public class EnemyTests : SceneTest
 	{
 		Jobs.TotalJobsCompleted = 4;
 		Jobs.TotalJobsFailed = 1;
-		Jobs.ActiveMissionType = Mission.CarChase_Car;
-		Jobs.IsInMission = true;
-		AINavAgent Car = AICar(Z(30f)).AgentScript;
+		GameObject Job = NewJob();
+		AICarAnimation Chase = AICar(Z(30f), Job);
+		Jobs.StartMission(Mission.CarChase_Car, 0, Job);
+		AINavAgent Car = Chase.AgentScript;
 		Car.OnWeaponAttack(918f);
 		Engine.Frame();
 		Assert.False(Car.Smoke.activeSelf);
@@ -97,11 +105,16 @@ public class EnemyTests : SceneTest
 		Jobs.TotalJobsCompleted = 4;
 		Jobs.TotalJobsFailed = 1;
 		Assert.Equal(1225f, AICar(Z(30f)).VehicleHealth);
-		Jobs.ActiveMissionType = Mission.Escort_Car;
-		Assert.Equal(1112.5f, AICar(Z(30f)).VehicleHealth);
+		GameObject Job = NewJob();
+		AICarAnimation Escort = AICar(Z(30f), Job);
+		Jobs.StartMission(Mission.Escort_Car, 0, Job);
+		Assert.Equal(1112.5f, Escort.VehicleHealth);
 		Jobs.TotalJobsFailed = 7; // no bonus below zero
-		Jobs.ActiveMissionType = Mission.CarChase_Car;
-		Assert.Equal(1000f, AICar(Z(30f)).VehicleHealth);
+		Job = NewJob();
+		AICarAnimation Chase = AICar(Z(30f), Job);
+		Jobs.StartMission(Mission.CarChase_Car, 1, Job);
+		Assert.Equal(1000f, Chase.VehicleHealth);
+		Assert.Same(Chase, Jobs.EscortMissionData[1].CarAnimation);
 	}
 
 	[Fact]
@@ -157,9 +170,9 @@ public class EnemyTests : SceneTest
 	[Fact]
 	public void HitsHeadShotsArrestAndKillRewardAndEndTheJob()
 	{
-		Jobs.IsInMission = true;
-		Jobs.EnemiesRemaining = 2;
-		EnemyCharacterHandler A = Enemy(Z(50f)), B = Enemy(Z(52f));
+		GameObject Job = NewJob();
+		EnemyCharacterHandler A = Enemy(Z(50f), Job), B = Enemy(Z(52f), Job);
+		Jobs.StartMission(Mission.None, 0, Job);
 		Engine.Frame();
 		int Before = Cash;
 		UIWidget.AnchorPoint HPBar = EnemyCharacterManager.Instance.EnemyHPBar.rightAnchor;
@@ -176,15 +189,33 @@ public class EnemyTests : SceneTest
 		Assert.Equal(Before + 140, Cash);
 		Assert.False(Jobs.IsInMission);
 		Assert.Equal(1, Jobs.TotalJobsCompleted);
-		// A hostage shot in the next job fails it
-		Jobs.IsInMission = true;
-		EnemyCharacterHandler Hostage = Enemy(Z(54f));
+		// A hostage, not counted as a suspect, shot in the next job fails it
+		Job = NewJob();
+		EnemyCharacterHandler Hostage = Enemy(Z(54f), Job);
+		Enemy(Z(56f), Job);
 		Hostage.Data.IsHostage = true;
+		Jobs.StartMission(Mission.None, 1, Job);
+		Assert.Equal(1, Jobs.EnemiesRemaining);
 		Hostage.HitEnemy(10);
 		Assert.True(Hostage.Data.IsRagdolled);
 		Assert.Equal(1, Jobs.TotalJobsFailed);
 		Assert.Equal(Before + 140, Cash);
 		Assert.Equal("[b]Job failed![/b] A hostage was killed!", Message.text);
+	}
+
+	[Fact]
+	public void JobTotalsReadBackAfterRestart()
+	{
+		GameObject Job = NewJob();
+		EnemyCharacterHandler Suspect = Enemy(Z(50f), Job);
+		Jobs.StartMission(Mission.None, 0, Job);
+		Engine.Frame();
+		Suspect.HitEnemy(10);
+		Jobs.StartMission(Mission.None, 1, NewJob());
+		Jobs.MissionFailed(PoliceMissionManager.FailReason.VehicleDestroyed, false);
+		Restart();
+		Assert.Equal(1, Jobs.TotalJobsCompleted);
+		Assert.Equal(1, Jobs.TotalJobsFailed);
 	}
 
 	[Fact]
@@ -223,11 +254,11 @@ public class EnemyTests : SceneTest
 	public void ShotsHitEscortedCarThenPlayerCarWithBulletHole()
 	{
 		Drive(CarId);
-		EnemyCharacterHandler E = Enemy(new Vector3(0f, -1f, -15f));
+		GameObject Job = NewJob();
+		EnemyCharacterHandler E = Enemy(new Vector3(0f, -1f, -15f), Job);
 		E.SetWeapon(E.PartList.Weapon[1]);
-		AICarAnimation Escort = AICar(Z(-18f));
-		Jobs.ActiveMissionType = Mission.Escort_Car;
-		Jobs.EscortMissionData.Add(new EscortMission { SpawnedAIVehicle = Escort.gameObject, CarAnimation = Escort });
+		AICarAnimation Escort = AICar(Z(-18f), Job);
+		Jobs.StartMission(Mission.Escort_Car, 0, Job);
 		Engine.Frame();
 		E.FireWeapon();
 		Assert.Equal(1f, Escort.AgentScript.DamageAmount); // 0.5 + 0.5 for tier 1
