@@ -115,6 +115,9 @@ public class BikeAnimation : MonoBehaviour
 	public void Respawn(){
 		if (SelfAnimator == null) return;
 
+		// Ends the rest time, so LateUpdate respawns only once
+		Timer = 0;
+
 		SelfAnimator.enabled = true;
 		DisableRagdoll(false);
 

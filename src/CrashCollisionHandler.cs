@@ -13,16 +13,14 @@ public class CrashCollisionHandler : MonoBehaviour
 		// Determine the damage and send it over to the vehicle damage manager
 		Vector3 ContactPoint = CollisionData.contacts[0].point;
 
-		Vector3 ToContact = ContactPoint - transform.position;
-		// Contacts with negative world x are treated as front hits and mapped into the 180 to 360
-		// range.
-		bool isFrontContact = (ToContact.x < 0.0f);
+		Vector3 ToContact = transform.InverseTransformPoint( ContactPoint );
+		// Contacts on the bike's left are mapped into the 180 to 360 range.
+		bool isLeftContact = (ToContact.x < 0.0f);
 
-		ToContact.x = 0.0f;
 		ToContact.y = 0.0f;
 
-		float Angle = Vector3.Angle( transform.forward, ToContact );
-		if( isFrontContact )
+		float Angle = Vector3.Angle( Vector3.forward, ToContact );
+		if( isLeftContact )
 		{
 			// For example, an angle of 30 becomes 330.
 			Angle = 180.0f + (180.0f - Angle);

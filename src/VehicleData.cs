@@ -27,7 +27,8 @@ public class VehicleData
 	public Transform VehicleSelectLockOverlay;
 	public Renderer PlayerModelRenderer;
 	public Renderer VehicleBodyRenderer;
-	public List<Material> VehicleBodyMaterials = new List<Material>();
+	// Unset until SpawnVehicle captures the original materials and the particle modules
+	public List<Material> VehicleBodyMaterials;
 
 	// Damage effects (the modules are cached when the vehicle is spawned)
 	public ParticleSystem DamageSmoke;

@@ -838,6 +838,9 @@ public class VehicleManager : MonoBehaviour
     {
         TotalDriveDistance = PlayerPrefs.GetFloat("DriveDistance", 0);
 
+        //Order vehicles list first: the save data and the saved vehicle id follow this order
+        SetVehicleOrder();
+
         //Unlock today/just unlocekd vehicles
         Material ChosenPlayerSkinMaterial = PlayerSkinMaterials[UnityEngine.Random.Range(0,PlayerSkinMaterials.Count)];
         // Vehicles that are free, purchased, covered by the unlock-everything purchase, or in the
@@ -863,9 +866,6 @@ public class VehicleManager : MonoBehaviour
 
         //Load last vehicle
         LoadSavedVehicleSelection();
-
-        //Order vehicles list
-        SetVehicleOrder();
     }
 
     public int GetVehicleIDFromProductID(string ProductID)
@@ -2051,15 +2051,13 @@ public class VehicleManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The collider mesh is only swapped when the active vehicle changes. A repeat call for the
-    /// same vehicle only moves the collider or cleans up its decals.
+    /// The collider mesh is only swapped when the active vehicle or the wanted state changes. A
+    /// repeat call only moves the collider or cleans up its decals.
     /// </summary>
     public void SetBulletCollider(bool WantActive)
     {
         VehicleData ActiveVehicle = GetActiveVehicle();
-        // Because the id is recorded even when WantActive is false, a later true call for the same
-        // vehicle does not assign the mesh or turn following back on.
-        if (BulletColliderVehicleId != ActiveVehicleId)
+        if (BulletColliderVehicleId != ActiveVehicleId || VehicleBulletColliderFollowVehicle != WantActive)
         {
             VehicleBulletCollider.sharedMesh = WantActive ? ActiveVehicle.VehicleBodyRenderer.GetComponent<MeshFilter>().sharedMesh : null;
             VehicleBulletColliderFollowVehicle = WantActive;

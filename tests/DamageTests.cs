@@ -43,10 +43,12 @@ public class DamageTests : SceneTest
 		Vehicles.DamageVehicle(0f, 0.15f);
 		Assert.Equal(0.8f, BikeStats.FrontWheel, 4);
 
-		// A second later a hit from behind takes the rear wheel
+		// A second later a hit from behind takes the rear wheel, also with the bike facing +x
 		Run(1.1f);
-		Collide(Scene.Bike.Container, Position - Vector3.forward * 1.5f, Wall);
+		Scene.Bike.Container.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		Collide(Scene.Bike.Container, Position - Vector3.right * 1.5f, Wall);
 		Assert.Equal(0.9f, BikeStats.RearWheel, 4);
+		Assert.Equal(0.8f, BikeStats.FrontWheel, 4);
 	}
 
 	[Fact]
@@ -184,6 +186,19 @@ public class DamageTests : SceneTest
 		Assert.Equal(0f, Time.timeScale);
 		Restart();
 		Assert.True(SaveDataManager.Instance.PlayerVehicleData[BikeId].IsDestroyed);
+	}
+
+	// Repaired from the selection screen in a later run, before it is spawned again
+	[Fact]
+	public void VehicleDestroyedInAnEarlierRunIsRepairedAndPlayed()
+	{
+		Drive(BikeId);
+		Vehicles.OnVehicleDestroyed(Scene.Bike);
+		Restart();
+		ScreenManager.Instance.SetScreen(ScreenManager.ScreenType.BikeSelect, true);
+		Vehicles.RepairSelectedVehicleAndPlay();
+		Assert.False(SaveDataManager.Instance.PlayerVehicleData[BikeId].IsDestroyed);
+		Assert.True(ScreenManager.Instance.IsIngame() && Scene.Bike.Container.activeSelf);
 	}
 
 	[Fact]

@@ -215,6 +215,17 @@ public class DrivingTests : SceneTest
 		Vehicles.SetBulletCollider(false);
 		Engine.Frame();
 		Assert.True(Decal == null);
+
+		// Off it stays behind without a mesh; on again for the same car it has one and follows
+		Scene.Car.Container.transform.position = new Vector3(12f, 0f, -8f);
+		Engine.Frame();
+		Assert.Null(Collider.sharedMesh);
+		Assert.Equal(new Vector3(10f, 0f, 5f), Collider.transform.position);
+		Vehicles.SetBulletCollider(true);
+		Scene.Car.Container.transform.position = new Vector3(0f, 0f, 3f);
+		Engine.Frame();
+		Assert.NotNull(Collider.sharedMesh);
+		Assert.Equal(new Vector3(0f, 0f, 3f), Collider.transform.position);
 	}
 
 	[Fact]

@@ -54,6 +54,10 @@ public class RiderTests : SceneTest
 		Assert.True(RiderAnimator.enabled);
 		Assert.Same(Scene.Bike.VehicleBodyRenderer.transform, Rider.transform.parent);
 		Assert.Same(Scene.PlayerOnFoot.transform, CameraManager.Instance.FollowTarget);
+		// Only once: the player walks off and is not put back at the bike
+		Scene.PlayerOnFoot.transform.position = new Vector3(8f, 0f, 0f);
+		Run(1f);
+		Assert.Equal(new Vector3(8f, 0f, 0f), Scene.PlayerOnFoot.transform.position);
 	}
 
 	[Fact]

@@ -275,5 +275,14 @@ public class SelectionShopTests : SceneTest
 		Assert.Same(Scene.Car, Vehicles.Vehicles[1]);
 		Assert.Equal(0f, Scene.Bike.VehicleSelectUIDummy.localPosition.x);
 		Assert.Equal(1f, Scene.Car.VehicleSelectUIDummy.localPosition.x);
+		// The saved id and the save data are in the new order: id 1, now the car, with its panel
+		Assert.Same(Scene.Car, Vehicles.GetActiveVehicle());
+		Assert.True(Vehicles.CarStatusUI.Container.gameObject.activeSelf);
+		PlayerManager.Instance.AdjustPlayerCash(2500);
+		Vehicles.PromptPurchaseVehicle(1);
+		Run(0.6f);
+		MessagePopupManager.Instance.OnConfirmClicked();
+		Restart();
+		Assert.True(Scene.Car.IsUnlocked);
 	}
 }
