@@ -62,6 +62,11 @@ public static class Program
 		Run(1.5f);
 		Show("Rider got up");
 
+		// The return-to-vehicle button beside the bike puts the rider back on
+		Vehicles.ReturnToVehicle();
+		Run(0.1f);
+		Show("Return-to-vehicle button pressed");
+
 		Engine.Broadcast("OnApplicationQuit");
 	}
 

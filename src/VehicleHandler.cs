@@ -33,6 +33,22 @@ public class VehicleHandler : MonoBehaviour
 		SelfRigidbody = GetComponent<Rigidbody>();
 	}
 
+	// Damages the car on the side of the first contact, as CrashCollisionHandler does for the bike
+	void OnCollisionEnter(Collision CollisionData)
+	{
+		Vector3 ToContact = transform.InverseTransformPoint(CollisionData.contacts[0].point);
+		ToContact.y = 0f;
+
+		// Contacts on the car's left are mapped into the 180 to 360 range
+		float Angle = Vector3.Angle(Vector3.forward, ToContact);
+		if (ToContact.x < 0f)
+		{
+			Angle = 360f - Angle;
+		}
+
+		VehicleManager.Instance.DamageVehicle(Angle, Mathf.Clamp(SelfRigidbody.velocity.magnitude * 1.5f * Time.deltaTime, 0f, 0.15f), true);
+	}
+
 	// Speed in mph, whichever way the car moves
 	public float GetSpeed()
 	{

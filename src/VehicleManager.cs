@@ -1395,6 +1395,17 @@ public class VehicleManager : MonoBehaviour
         return;
     }
 
+    // The return-to-vehicle button, shown on foot near the active vehicle
+    public void ReturnToVehicle()
+    {
+        if (!GetActiveVehicleSaveData().IsDestroyed)
+        {
+            GameManager.Instance.SetVehicleMode(true, GetActiveVehicle().Container.transform);
+            UITweenManager.Instance.SetTweenGroupActive("ReturnVehicle", false);
+            IsNearVehicle = false;
+        }
+    }
+
     public void HideAllVehicles()
     {
         for (int i = 0; i < Vehicles.Count; i++)

@@ -116,6 +116,19 @@ public class DamageTests : SceneTest
 	}
 
 	[Fact]
+	public void CarCollisionAtSpeedDamagesTheSideHit()
+	{
+		Drive(CarId);
+		// 10 m/s × 1.5 / 60 = 0.25, clamped to 0.15, over armour 2 × 1.5 = 0.05; facing +x, +z is left
+		Scene.Car.SelfRigidbody.velocity = new Vector3(10f, 0f, 0f);
+		Scene.Car.Container.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		Collide(Scene.Car.Container, Scene.Car.Container.transform.position + Vector3.forward * 2f, GameScene.Child("Wall", Scene.Root.transform));
+		Assert.Equal(0.95f, CarStats.LeftDoor, 4);
+		Assert.Equal(1f, CarStats.RightDoor);
+		Assert.Equal(1f, CarStats.FrontBumper);
+	}
+
+	[Fact]
 	public void OverheatingCarLosesEngineWithWarningAndHintOnce()
 	{
 		Drive(CarId);

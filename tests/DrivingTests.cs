@@ -257,6 +257,15 @@ public class DrivingTests : SceneTest
 		Run(0.2f);
 		Assert.False(Tweens.IsTweenGroupActive("ReturnVehicle"));
 		Assert.False(Tweens.IsTweenGroupActive("VehicleSelect"));
+		// Back within 5 units the button gets the player in; the next time on foot it shows again
+		Scene.PlayerOnFoot.transform.position = new Vector3(4f, 0f, 0f);
+		Run(0.2f);
+		Vehicles.ReturnToVehicle();
+		Assert.True(GameManager.Instance.IsInVehicleMode);
+		Assert.False(Scene.PlayerOnFoot.activeSelf || Tweens.IsTweenGroupActive("ReturnVehicle"));
+		GameManager.Instance.SetVehicleMode(false, Exit);
+		Run(0.2f);
+		Assert.True(Tweens.IsTweenGroupActive("ReturnVehicle"));
 
 		Vehicles.OnVehicleDestroyed(Scene.Car, false);
 		Run(0.2f);
