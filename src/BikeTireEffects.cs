@@ -70,9 +70,8 @@ public class BikeTireEffects : MonoBehaviour
 
 		for( int i = 0; i < WheelSkidData.Count; i++ )
 		{
-			// do nothing if the tyre is not grounded
+			// a tyre that is not grounded only ends its mark strip
 			WheelHit hit;
-			// An airborne wheel keeps its lastSkidIndex, so its strip is not ended here.
 			if( WheelSkidData[i].collider.GetGroundHit( out hit ) )
 			{
 				// emit mark if the tyre is skidding
@@ -94,6 +93,10 @@ public class BikeTireEffects : MonoBehaviour
 				{
 					WheelSkidData[i].lastSkidIndex = -1;
 				}
+			}
+			else
+			{
+				WheelSkidData[i].lastSkidIndex = -1;
 			}
 		}
 

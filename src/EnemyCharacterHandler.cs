@@ -645,7 +645,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 		}
 		// Ammo refills at the start of the reload, not when it ends.
 		this.Data.AmmoRemaining = this.Data.AmmoPerClip;
-		this.CurrentUpperState = EnemyCharacterHandler.AIStates.Running;
+		this.CurrentUpperState = EnemyCharacterHandler.AIStates.Reloading;
 		this.SetAnimation("reload_rifle", this.Data.ReloadSpeed, EnemyCharacterHandler.BodySection.Upper, "reload_weapon");
 	}
 
@@ -1157,6 +1157,8 @@ public class EnemyCharacterHandler : MonoBehaviour
 		case "firing_02_standing":
 		case "firing_03_squat":
 		case "firing_03_standing":
+		case "firing_pistol_01":
+		case "firing_pistol_02":
 		case "prone_firing_01":
 		case "prone_firing_02":
 		case "prone_firing_03":
