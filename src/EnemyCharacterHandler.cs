@@ -900,7 +900,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 				Vector3 a = transform.InverseTransformPoint(raycastHit.point);
 				// Turns the hit point into a 0–360 bearing around the car, with the left side
 				// mapped above 180. Example: 90° on the left becomes 270°.
-				float num5 = Vector3.Angle(transform.forward, a);
+				float num5 = Vector3.Angle(Vector3.forward, a);
 				if (a.x < 0f)
 				{
 					num5 -= 360f;

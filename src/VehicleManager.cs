@@ -852,6 +852,17 @@ public class VehicleManager : MonoBehaviour
                 Vehicles[i].IsUnlocked = true;
             }
 
+            // The vehicle the game starts with runs its damage effects before any spawn
+            if (Vehicles[i].DamageSmoke != null)
+            {
+                Vehicles[i].DamageSmokeEmission = Vehicles[i].DamageSmoke.emission;
+                Vehicles[i].DamageSmokeMain = Vehicles[i].DamageSmoke.main;
+            }
+            if (Vehicles[i].DamageFire != null)
+            {
+                Vehicles[i].DamageFireEmission = Vehicles[i].DamageFire.emission;
+            }
+
             if (ChosenPlayerSkinMaterial != null)
             {
                 if (Vehicles[i].PlayerModelRenderer != null)
@@ -1440,8 +1451,8 @@ public class VehicleManager : MonoBehaviour
 
 		if (Vehicle.DamageSmoke != null)
 		{
-			// ParticleSystem module structs are cached here. Status updates write through these
-			// cached copies, so a vehicle has to be spawned before its damage effects can run.
+			// ParticleSystem module structs are cached here and at start. Status updates write
+			// through these cached copies.
 			Vehicle.DamageSmokeEmission = Vehicle.DamageSmoke.emission;
 			Vehicle.DamageSmokeMain = Vehicle.DamageSmoke.main;
 		}
@@ -2037,8 +2048,12 @@ public class VehicleManager : MonoBehaviour
         //Repair mesh
         Vehicle.CarScript.RepairVehicle();
         // Saved deformation has to be cleared along with the mesh, or RestoreVehicleDamage would
-        // re-apply the dents.
-        ClearVehicleDamage();
+        // re-apply the dents. Another car's record is already empty in its fresh CarStatusData,
+        // and clearing would wipe the active car's dents.
+        if (Vehicle == GetActiveVehicle())
+        {
+            ClearVehicleDamage();
+        }
     }
 
     private void BikeRepair(bool ChargeMoney, VehicleData Vehicle, VehicleStore VehicleSaveData)

@@ -166,6 +166,11 @@ public class DamageTests : SceneTest
 		Assert.Equal(0.875f, Scene.Bike.DamageSmoke.main.startColor.color.g, 4);
 		Assert.True(Vehicles.RepairButtonWrench.activeSelf);
 		Assert.StartsWith("Tip: [c]Your bike is badly damaged![/c]", Message.text);
+		// Saved at 0.75 on quitting after a drive, the next start smokes from its first frame
+		Vehicles.TotalDriveDistance = 1f;
+		Restart();
+		Assert.Equal(0.5f, Scene.Bike.DamageSmoke.emission.rateOverTime.constant, 4);
+		Drive(BikeId);
 
 		// In a mission no wrench; below 0 it burns down 1/30 a second, fire and sound rising
 		PoliceMissionManager.Instance.StartMission(PoliceMissionManager.MissionTypes.None, 0, GameScene.Child("Job", Scene.Root.transform));

@@ -271,6 +271,10 @@ public class EnemyTests : SceneTest
 		Assert.Equal("BulletHole", Hole.name);
 		Assert.Equal(Z(-2.05f), Hole.position);
 		Assert.Equal(1f - 0.05f / 3f, Vehicles.GetActiveVehicleSaveData().CarDamage.Exhaust, 5);
+		// Turned to face the enemy, the same hit lands on the car's front
+		Car.rotation = Quaternion.Euler(0f, 180f, 0f);
+		E.FireWeapon();
+		Assert.Equal(1f - 0.05f / 3f, Vehicles.GetActiveVehicleSaveData().CarDamage.FrontBumper, 5);
 	}
 
 	[Fact]
