@@ -165,10 +165,10 @@ public class EnemyCharacterHandler : MonoBehaviour
 		this.DestroyOthers(this.PartList.Ammo, InPart);
 		if (InPart != null && InMat != null)
 		{
-			Renderer component = InPart.GetComponent<Renderer>();
-			if (component != null)
+			Renderer PartRenderer = InPart.GetComponent<Renderer>();
+			if (PartRenderer != null)
 			{
-				component.material = InMat;
+				PartRenderer.material = InMat;
 			}
 		}
 	}
@@ -178,10 +178,10 @@ public class EnemyCharacterHandler : MonoBehaviour
 		this.DestroyOthers(this.PartList.Body, InPart);
 		if (InPart != null && InMat != null)
 		{
-			Renderer component = InPart.GetComponent<Renderer>();
-			if (component != null)
+			Renderer PartRenderer = InPart.GetComponent<Renderer>();
+			if (PartRenderer != null)
 			{
-				component.material = InMat;
+				PartRenderer.material = InMat;
 			}
 		}
 	}
@@ -191,10 +191,10 @@ public class EnemyCharacterHandler : MonoBehaviour
 		this.DestroyOthers(this.PartList.Hand, InPart);
 		if (InPart != null && InMat != null)
 		{
-			Renderer component = InPart.GetComponent<Renderer>();
-			if (component != null)
+			Renderer PartRenderer = InPart.GetComponent<Renderer>();
+			if (PartRenderer != null)
 			{
-				component.material = InMat;
+				PartRenderer.material = InMat;
 			}
 		}
 	}
@@ -204,10 +204,10 @@ public class EnemyCharacterHandler : MonoBehaviour
 		this.DestroyOthers(this.PartList.Head, InPart);
 		if (InPart != null && InMat != null)
 		{
-			Renderer component = InPart.GetComponent<Renderer>();
-			if (component != null)
+			Renderer PartRenderer = InPart.GetComponent<Renderer>();
+			if (PartRenderer != null)
 			{
-				component.material = InMat;
+				PartRenderer.material = InMat;
 			}
 		}
 	}
@@ -217,10 +217,10 @@ public class EnemyCharacterHandler : MonoBehaviour
 		this.DestroyOthers(this.PartList.Pants, InPart);
 		if (InPart != null && InMat != null)
 		{
-			Renderer component = InPart.GetComponent<Renderer>();
-			if (component != null)
+			Renderer PartRenderer = InPart.GetComponent<Renderer>();
+			if (PartRenderer != null)
 			{
-				component.material = InMat;
+				PartRenderer.material = InMat;
 			}
 		}
 	}
@@ -230,10 +230,10 @@ public class EnemyCharacterHandler : MonoBehaviour
 		this.DestroyOthers(this.PartList.Shoes, InPart);
 		if (InPart != null && InMat != null)
 		{
-			Renderer component = InPart.GetComponent<Renderer>();
-			if (component != null)
+			Renderer PartRenderer = InPart.GetComponent<Renderer>();
+			if (PartRenderer != null)
 			{
-				component.material = InMat;
+				PartRenderer.material = InMat;
 			}
 		}
 	}
@@ -263,25 +263,25 @@ public class EnemyCharacterHandler : MonoBehaviour
 		}
 		// The distance factor slows the last metre: at 0.5 m away the step is half speed, and at 1
 		// m or more it is full speed.
-		float d = Mathf.Clamp01(Vector3.Distance(TargetPosition, base.transform.position) / 1f);
+		float DistanceFactor = Mathf.Clamp01(Vector3.Distance(TargetPosition, base.transform.position) / 1f);
 		// The height is snapped to the target's height before moving, so only horizontal motion
 		// goes through MovePosition.
 		this.SelfRigidbody.transform.position = new Vector3(base.transform.position.x, TargetPosition.y, base.transform.position.z);
 		// Crouching halves the speed. Example: Speed 3, crouched, 0.5 m away, giving 3 × 0.5 × 0.5
 		// = 0.75 m/s.
-		this.SelfRigidbody.MovePosition(Vector3.MoveTowards(base.transform.position, TargetPosition, Time.deltaTime * Speed * ((!this.Data.IsCrouched) ? 1f : 0.5f) * d));
-		Vector3 vector = Vector3.zero;
+		this.SelfRigidbody.MovePosition(Vector3.MoveTowards(base.transform.position, TargetPosition, Time.deltaTime * Speed * ((!this.Data.IsCrouched) ? 1f : 0.5f) * DistanceFactor));
+		Vector3 LookDirection = Vector3.zero;
 		// Escort-mission enemies face the escorted car until the player provokes them. Otherwise
 		// they face the player or the player's active vehicle.
 		if (PoliceMissionManager.Instance.ActiveMissionType == PoliceMissionManager.MissionTypes.Escort_Car && !PoliceMissionManager.Instance.IsEscortEnemiesAngryAtPlayer)
 		{
-			vector = (PoliceMissionManager.Instance.EscortMissionData[PoliceMissionManager.Instance.ActiveMissionId].SpawnedAIVehicle.transform.position - base.transform.position);
+			LookDirection = (PoliceMissionManager.Instance.EscortMissionData[PoliceMissionManager.Instance.ActiveMissionId].SpawnedAIVehicle.transform.position - base.transform.position);
 		}
 		else
 		{
-			vector = ((!GameManager.Instance.IsInVehicleMode) ? (PlayerHandler.Instance.GetPosition() - base.transform.position) : (VehicleManager.Instance.GetActiveVehicle().Container.transform.position - base.transform.position));
+			LookDirection = ((!GameManager.Instance.IsInVehicleMode) ? (PlayerHandler.Instance.GetPosition() - base.transform.position) : (VehicleManager.Instance.GetActiveVehicle().Container.transform.position - base.transform.position));
 		}
-		Vector3 eulerAngles = Quaternion.LookRotation(vector).eulerAngles;
+		Vector3 eulerAngles = Quaternion.LookRotation(LookDirection).eulerAngles;
 		// Only yaw is kept, so the body never pitches or rolls toward a target above or below it.
 		eulerAngles.x = 0f;
 		eulerAngles.z = 0f;
@@ -427,13 +427,13 @@ public class EnemyCharacterHandler : MonoBehaviour
 		{
 			if (this.Data.IsAlive)
 			{
-				int num = UnityEngine.Random.Range(0, 3);
-				int num2 = UnityEngine.Random.Range(1, 6);
+				int DeathAnimationId = UnityEngine.Random.Range(0, 3);
+				int DeathSoundId = UnityEngine.Random.Range(1, 6);
 				PlayerManager.Instance.AdjustPlayerCash(15);
-				SoundManager.Instance.PlayOneShot("Death" + num2, base.transform, Vector3.zero, 1f, 1f);
+				SoundManager.Instance.PlayOneShot("Death" + DeathSoundId, base.transform, Vector3.zero, 1f, 1f);
 				if (!ForceRagdoll)
 				{
-					switch (num)
+					switch (DeathAnimationId)
 					{
 					case 0:
 						this.SetAnimation("death_01", 1f, EnemyCharacterHandler.BodySection.AllOverride, "death");
@@ -455,8 +455,8 @@ public class EnemyCharacterHandler : MonoBehaviour
 		}
 		else
 		{
-			int num3 = UnityEngine.Random.Range(1, 6);
-			SoundManager.Instance.PlayOneShot("Death" + num3, base.transform.position, 1f, 1f);
+			int DeathSoundId = UnityEngine.Random.Range(1, 6);
+			SoundManager.Instance.PlayOneShot("Death" + DeathSoundId, base.transform.position, 1f, 1f);
 			this.SetRagdollMode(true);
 			PoliceMissionManager.Instance.OnHostageKilled();
 		}
@@ -528,21 +528,21 @@ public class EnemyCharacterHandler : MonoBehaviour
 		if (UnityEngine.Random.Range(0, 250) == 0 && this.TimeSinceWalkieTalkie >= 10f)
 		{
 			this.TimeSinceWalkieTalkie = 0f;
-			int num = UnityEngine.Random.Range(0, 6) + 1;
-			SoundManager.Instance.PlayOneShot("WalkieTalkieChatter" + num, base.transform, new Vector3(0f, -0.5f, 0f), 1f, 0.5f);
+			int ChatterId = UnityEngine.Random.Range(0, 6) + 1;
+			SoundManager.Instance.PlayOneShot("WalkieTalkieChatter" + ChatterId, base.transform, new Vector3(0f, -0.5f, 0f), 1f, 0.5f);
 		}
-		Vector3 vector = base.transform.InverseTransformDirection(this.SelfRigidbody.velocity);
+		Vector3 LocalVelocity = base.transform.InverseTransformDirection(this.SelfRigidbody.velocity);
 		this.Data.CurrentMovementSpeed = this.SelfRigidbody.velocity.magnitude;
-		float magnitude = this.SelfRigidbody.velocity.magnitude;
+		float Speed = this.SelfRigidbody.velocity.magnitude;
 		// The lerp branch runs only when the speed is already about zero, so it barely changes the
 		// value.
-		if (Mathf.Approximately(magnitude, 0f))
+		if (Mathf.Approximately(Speed, 0f))
 		{
-			this.Data.CurrentMovementSpeed = Mathf.Lerp(this.Data.CurrentMovementSpeed, magnitude, 10f * Time.deltaTime);
+			this.Data.CurrentMovementSpeed = Mathf.Lerp(this.Data.CurrentMovementSpeed, Speed, 10f * Time.deltaTime);
 		}
 		else
 		{
-			this.Data.CurrentMovementSpeed = magnitude;
+			this.Data.CurrentMovementSpeed = Speed;
 		}
 		// A stationary enemy keeps whatever lower-body clip was last set.
 		if (this.Data.CurrentMovementSpeed <= 0f)
@@ -553,22 +553,22 @@ public class EnemyCharacterHandler : MonoBehaviour
 		// axis choosing the direction. Speed is scaled by 1/1.25, e.g. 2.5 m/s plays at 2×.
 		if (this.Data.CurrentMovementSpeed < 3.5f)
 		{
-			if (Mathf.Abs(vector.x) >= Mathf.Abs(vector.z))
+			if (Mathf.Abs(LocalVelocity.x) >= Mathf.Abs(LocalVelocity.z))
 			{
-				if (vector.x > 0f)
+				if (LocalVelocity.x > 0f)
 				{
 					this.SetAnimation((!this.Data.IsCrouched) ? "walk_right" : "crouch_right", this.Data.CurrentMovementSpeed / 1.25f, EnemyCharacterHandler.BodySection.Lower, string.Empty);
 				}
-				else if (vector.x < 0f)
+				else if (LocalVelocity.x < 0f)
 				{
 					this.SetAnimation((!this.Data.IsCrouched) ? "walk_left" : "crouch_left", this.Data.CurrentMovementSpeed / 1.25f, EnemyCharacterHandler.BodySection.Lower, string.Empty);
 				}
 			}
-			else if (vector.z > 0f)
+			else if (LocalVelocity.z > 0f)
 			{
 				this.SetAnimation((!this.Data.IsCrouched) ? ((!this.Data.HasDoneInitialWeaponPullOut) ? "walk_03" : "walk_01") : "crouch_walk_01", this.Data.CurrentMovementSpeed / 1.25f, EnemyCharacterHandler.BodySection.Lower, string.Empty);
 			}
-			else if (vector.z < 0f)
+			else if (LocalVelocity.z < 0f)
 			{
 				this.SetAnimation((!this.Data.IsCrouched) ? "walk_back" : "crouch_back", this.Data.CurrentMovementSpeed / 1.25f, EnemyCharacterHandler.BodySection.Lower, string.Empty);
 			}
@@ -579,23 +579,23 @@ public class EnemyCharacterHandler : MonoBehaviour
 			// From 3.5 m/s the run clips take both layers, with speed scaled by 1/8, e.g. 4 m/s
 			// plays at 0.5×. Forward or back takes priority over sideways. jump_loop is used only
 			// when horizontal motion is small and vertical motion is large.
-			if (vector.z >= 0.1f)
+			if (LocalVelocity.z >= 0.1f)
 			{
 				this.SetAnimation((!this.Data.IsCrouched) ? ((!this.Data.HasDoneInitialWeaponPullOut) ? "run_03" : "run_02") : "crouch_walk_02", this.Data.CurrentMovementSpeed / 8f, EnemyCharacterHandler.BodySection.All, string.Empty);
 			}
-			else if (vector.z <= -0.1f)
+			else if (LocalVelocity.z <= -0.1f)
 			{
 				this.SetAnimation((!this.Data.IsCrouched) ? "run_back" : "crouch_back", this.Data.CurrentMovementSpeed / 8f, EnemyCharacterHandler.BodySection.All, string.Empty);
 			}
-			else if (vector.x >= 0.1f)
+			else if (LocalVelocity.x >= 0.1f)
 			{
 				this.SetAnimation((!this.Data.IsCrouched) ? "run_right" : "crouch_right", this.Data.CurrentMovementSpeed / 8f, EnemyCharacterHandler.BodySection.All, string.Empty);
 			}
-			else if (vector.x <= -0.1f)
+			else if (LocalVelocity.x <= -0.1f)
 			{
 				this.SetAnimation((!this.Data.IsCrouched) ? "run_left" : "crouch_left", this.Data.CurrentMovementSpeed / 8f, EnemyCharacterHandler.BodySection.All, string.Empty);
 			}
-			else if (vector.y >= 0.1f || vector.y <= -0.02f)
+			else if (LocalVelocity.y >= 0.1f || LocalVelocity.y <= -0.02f)
 			{
 				this.SetAnimation("jump_loop", 1f, EnemyCharacterHandler.BodySection.Lower, string.Empty);
 			}
@@ -707,25 +707,23 @@ public class EnemyCharacterHandler : MonoBehaviour
 		this.Data.WeaponMuzzleFlash.Shoot();
 		// One tracer object is created per shot. Its end point is set by the aiming helpers, and
 		// it stays at the origin if nothing is hit.
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(EnemyCharacterManager.Instance.TracerPrefab, Vector3.zero, Quaternion.identity);
-		LineRenderer component = gameObject.GetComponent<LineRenderer>();
-		component.SetPosition(0, this.NormalMuzzleFlash.transform.position);
+		GameObject Tracer = UnityEngine.Object.Instantiate<GameObject>(EnemyCharacterManager.Instance.TracerPrefab, Vector3.zero, Quaternion.identity);
+		LineRenderer TracerLineRenderer = Tracer.GetComponent<LineRenderer>();
+		TracerLineRenderer.SetPosition(0, this.NormalMuzzleFlash.transform.position);
 		if (PoliceMissionManager.Instance.ActiveMissionType == PoliceMissionManager.MissionTypes.Escort_Car && !PoliceMissionManager.Instance.IsEscortEnemiesAngryAtPlayer)
 		{
-			this.ShootAtEscortedVehicle(component);
+			this.ShootAtEscortedVehicle(TracerLineRenderer);
 		}
 		else
 		{
-			this.ShootAtPlayer(component);
+			this.ShootAtPlayer(TracerLineRenderer);
 		}
 		this.CurrentUpperState = EnemyCharacterHandler.AIStates.Shooting;
-		int num = 0;
 		if (!this.Data.IsUsingPistol)
 		{
 			if (this.Data.IsCrouched)
 			{
-				num = UnityEngine.Random.Range(0, 3);
-				switch (num)
+				switch (UnityEngine.Random.Range(0, 3))
 				{
 				case 0:
 					this.SetAnimation("firing_01_squat", this.Data.FireSpeed, EnemyCharacterHandler.BodySection.Upper, "squat_fire_weapon");
@@ -740,8 +738,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 			}
 			else if (this.Data.IsProne)
 			{
-				num = UnityEngine.Random.Range(0, 3);
-				switch (num)
+				switch (UnityEngine.Random.Range(0, 3))
 				{
 				case 0:
 					this.SetAnimation("prone_firing_01", this.Data.FireSpeed, EnemyCharacterHandler.BodySection.Upper, "prone_fire_weapon");
@@ -756,8 +753,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 			}
 			else
 			{
-				num = UnityEngine.Random.Range(0, 3);
-				switch (num)
+				switch (UnityEngine.Random.Range(0, 3))
 				{
 				case 0:
 					this.SetAnimation("firing_01_standing", this.Data.FireSpeed, EnemyCharacterHandler.BodySection.Upper, "fire_weapon");
@@ -773,8 +769,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 		}
 		else
 		{
-			num = UnityEngine.Random.Range(0, 2);
-			switch (num)
+			switch (UnityEngine.Random.Range(0, 2))
 			{
 			case 0:
 				this.SetAnimation("firing_pistol_01", this.Data.FireSpeed, EnemyCharacterHandler.BodySection.Upper, "fire_weapon");
@@ -789,34 +784,34 @@ public class EnemyCharacterHandler : MonoBehaviour
 	private void ShootAtEscortedVehicle(LineRenderer TracerLineRenderer)
 	{
 		RaycastHit raycastHit;
-		bool flag = PoliceMissionManager.Instance.HasLineOfSightWithEscortedVehicle(this.NormalMuzzleFlash.transform.position, out raycastHit);
-		float num = Vector3.Distance(base.transform.position, PoliceMissionManager.Instance.EscortMissionData[PoliceMissionManager.Instance.ActiveMissionId].SpawnedAIVehicle.transform.position);
+		bool HasLineOfSight = PoliceMissionManager.Instance.HasLineOfSightWithEscortedVehicle(this.NormalMuzzleFlash.transform.position, out raycastHit);
+		float TargetDistance = Vector3.Distance(base.transform.position, PoliceMissionManager.Instance.EscortMissionData[PoliceMissionManager.Instance.ActiveMissionId].SpawnedAIVehicle.transform.position);
 		// Hit chance falls off with distance. The falloff range is 50 + 20 × tier + 2 × missed
 		// shots, and the first 5 m always count as a sure hit. Example: tier 1 with 0 misses gives
 		// a range of 70, so at 40 m the chance is 1 − 35/70 = 0.5.
-		float num2 = 50f + (float)this.Data.Tier * 20f + (float)this.MissedShotsCombo * 2f;
-		float d = 1f - Mathf.Clamp(num - 5f, 0f, num2) / num2;
+		float FalloffRange = 50f + (float)this.Data.Tier * 20f + (float)this.MissedShotsCombo * 2f;
+		float HitChance = 1f - Mathf.Clamp(TargetDistance - 5f, 0f, FalloffRange) / FalloffRange;
 		// Player progress, meaning completed jobs minus failed jobs clamped to 0..40, raises the
 		// damage dealt.
-		int num3 = Mathf.Clamp(PoliceMissionManager.Instance.TotalJobsCompleted - PoliceMissionManager.Instance.TotalJobsFailed, 0, 40);
-		if (flag)
+		int PlayerProgress = Mathf.Clamp(PoliceMissionManager.Instance.TotalJobsCompleted - PoliceMissionManager.Instance.TotalJobsFailed, 0, 40);
+		if (HasLineOfSight)
 		{
 			// Vehicle targets get a 1.5× hit chance, so within the falloff range a hit can be
 			// certain.
-			if (UnityEngine.Random.value <= d * 1.5f)
+			if (UnityEngine.Random.value <= HitChance * 1.5f)
 			{
 				TracerLineRenderer.SetPosition(1, raycastHit.point);
-				PoliceMissionManager.Instance.EscortMissionData[PoliceMissionManager.Instance.ActiveMissionId].CarAnimation.AgentScript.OnWeaponAttack(0.5f + (float)this.Data.Tier * 0.5f + (float)num3 * 0.05f);
+				PoliceMissionManager.Instance.EscortMissionData[PoliceMissionManager.Instance.ActiveMissionId].CarAnimation.AgentScript.OnWeaponAttack(0.5f + (float)this.Data.Tier * 0.5f + (float)PlayerProgress * 0.05f);
 				this.MissedShotsCombo = 0;
 				return;
 			}
 			this.MissedShotsCombo++;
 			// Misses end the tracer half a metre behind the surface, pushed out by 0.5–1 m in a
 			// random direction.
-			Vector3 position = raycastHit.point - 0.5f * raycastHit.normal + UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(0.5f, 1f);
-			TracerLineRenderer.SetPosition(1, position);
-			int num4 = UnityEngine.Random.Range(0, 5) + 1;
-			SoundManager.Instance.PlayOneShot("Ricochet" + num4, PoliceMissionManager.Instance.EscortMissionData[PoliceMissionManager.Instance.ActiveMissionId].SpawnedAIVehicle.transform.position, 1f, 1f);
+			Vector3 MissPoint = raycastHit.point - 0.5f * raycastHit.normal + UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(0.5f, 1f);
+			TracerLineRenderer.SetPosition(1, MissPoint);
+			int RicochetId = UnityEngine.Random.Range(0, 5) + 1;
+			SoundManager.Instance.PlayOneShot("Ricochet" + RicochetId, PoliceMissionManager.Instance.EscortMissionData[PoliceMissionManager.Instance.ActiveMissionId].SpawnedAIVehicle.transform.position, 1f, 1f);
 		}
 		else
 		{
@@ -830,10 +825,10 @@ public class EnemyCharacterHandler : MonoBehaviour
 					return;
 				}
 				TracerLineRenderer.SetPosition(1, raycastHit.point);
-				UnfreezeOnCollision component = raycastHit.collider.GetComponent<UnfreezeOnCollision>();
-				if (component != null)
+				UnfreezeOnCollision Prop = raycastHit.collider.GetComponent<UnfreezeOnCollision>();
+				if (Prop != null)
 				{
-					component.OnWeaponAttack(raycastHit.point, 100f, 2f);
+					Prop.OnWeaponAttack(raycastHit.point, 100f, 2f);
 					return;
 				}
 			}
@@ -843,37 +838,37 @@ public class EnemyCharacterHandler : MonoBehaviour
 	private void ShootAtPlayer(LineRenderer TracerLineRenderer)
 	{
 		RaycastHit raycastHit;
-		bool flag = PoliceMissionManager.Instance.HasLineOfSightWithPlayer(this.NormalMuzzleFlash.transform.position, out raycastHit);
-		float num;
+		bool HasLineOfSight = PoliceMissionManager.Instance.HasLineOfSightWithPlayer(this.NormalMuzzleFlash.transform.position, out raycastHit);
+		float TargetDistance;
 		if (!GameManager.Instance.IsInVehicleMode)
 		{
-			num = Vector3.Distance(base.transform.position, PlayerHandler.Instance.GetPosition());
+			TargetDistance = Vector3.Distance(base.transform.position, PlayerHandler.Instance.GetPosition());
 		}
 		else
 		{
-			num = Vector3.Distance(base.transform.position, VehicleManager.Instance.GetActiveVehicle().Container.transform.position);
+			TargetDistance = Vector3.Distance(base.transform.position, VehicleManager.Instance.GetActiveVehicle().Container.transform.position);
 		}
-		float num2 = 50f + (float)this.Data.Tier * 20f + (float)this.MissedShotsCombo * 2f;
-		float d = 1f - Mathf.Clamp(num - 5f, 0f, num2) / num2;
-		int num3 = Mathf.Clamp(PoliceMissionManager.Instance.TotalJobsCompleted - PoliceMissionManager.Instance.TotalJobsFailed, 0, 40);
+		float FalloffRange = 50f + (float)this.Data.Tier * 20f + (float)this.MissedShotsCombo * 2f;
+		float HitChance = 1f - Mathf.Clamp(TargetDistance - 5f, 0f, FalloffRange) / FalloffRange;
+		int PlayerProgress = Mathf.Clamp(PoliceMissionManager.Instance.TotalJobsCompleted - PoliceMissionManager.Instance.TotalJobsFailed, 0, 40);
 		if (!GameManager.Instance.IsInVehicleMode)
 		{
-			if (flag)
+			if (HasLineOfSight)
 			{
-				if (UnityEngine.Random.value <= d)
+				if (UnityEngine.Random.value <= HitChance)
 				{
 					TracerLineRenderer.SetPosition(1, raycastHit.point);
 					// On foot, the damage is 1–3 plus 0.75 per unit of progress plus the tier.
 					// Example: tier 2 with progress 10 gives 10.5–12.5.
-					PlayerManager.Instance.DamagePlayer(UnityEngine.Random.Range(1f, 3f) + (float)num3 * 0.75f + (float)this.Data.Tier * 1f, false, FuelManager.DamageReasons.ShotByAI);
+					PlayerManager.Instance.DamagePlayer(UnityEngine.Random.Range(1f, 3f) + (float)PlayerProgress * 0.75f + (float)this.Data.Tier * 1f, false, FuelManager.DamageReasons.ShotByAI);
 					this.MissedShotsCombo = 0;
 					return;
 				}
 				this.MissedShotsCombo++;
-				Vector3 position = raycastHit.point - 0.5f * raycastHit.normal + UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(0.5f, 1f);
-				TracerLineRenderer.SetPosition(1, position);
-				int num4 = UnityEngine.Random.Range(0, 5) + 1;
-				SoundManager.Instance.PlayOneShot("Ricochet" + num4, PlayerHandler.Instance.GetPosition(), 1f, 1f);
+				Vector3 MissPoint = raycastHit.point - 0.5f * raycastHit.normal + UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(0.5f, 1f);
+				TracerLineRenderer.SetPosition(1, MissPoint);
+				int RicochetId = UnityEngine.Random.Range(0, 5) + 1;
+				SoundManager.Instance.PlayOneShot("Ricochet" + RicochetId, PlayerHandler.Instance.GetPosition(), 1f, 1f);
 			}
 			else
 			{
@@ -881,42 +876,42 @@ public class EnemyCharacterHandler : MonoBehaviour
 				if (raycastHit.collider != null)
 				{
 					TracerLineRenderer.SetPosition(1, raycastHit.point);
-					UnfreezeOnCollision component = raycastHit.collider.GetComponent<UnfreezeOnCollision>();
-					if (component != null)
+					UnfreezeOnCollision Prop = raycastHit.collider.GetComponent<UnfreezeOnCollision>();
+					if (Prop != null)
 					{
-						component.OnWeaponAttack(raycastHit.point, 100f, 2f);
+						Prop.OnWeaponAttack(raycastHit.point, 100f, 2f);
 						return;
 					}
 				}
 			}
 		}
-		else if (flag)
+		else if (HasLineOfSight)
 		{
-			if (UnityEngine.Random.value <= d * 1.5f)
+			if (UnityEngine.Random.value <= HitChance * 1.5f)
 			{
 				TracerLineRenderer.SetPosition(1, raycastHit.point);
 				DecalManager.CreateDecal("BulletHole", raycastHit.point + raycastHit.normal * 0.05f, Quaternion.LookRotation(raycastHit.normal), raycastHit.transform, false);
-				Transform transform = VehicleManager.Instance.GetActiveVehicle().Container.transform;
-				Vector3 a = transform.InverseTransformPoint(raycastHit.point);
+				Transform VehicleTransform = VehicleManager.Instance.GetActiveVehicle().Container.transform;
+				Vector3 LocalHitPoint = VehicleTransform.InverseTransformPoint(raycastHit.point);
 				// Turns the hit point into a 0–360 bearing around the car, with the left side
 				// mapped above 180. Example: 90° on the left becomes 270°.
-				float num5 = Vector3.Angle(Vector3.forward, a);
-				if (a.x < 0f)
+				float HitAngle = Vector3.Angle(Vector3.forward, LocalHitPoint);
+				if (LocalHitPoint.x < 0f)
 				{
-					num5 -= 360f;
-					num5 = Mathf.Abs(num5);
+					HitAngle -= 360f;
+					HitAngle = Mathf.Abs(HitAngle);
 				}
 				// Vehicle damage is 0.025 × (tier + 1) plus 0.01 per unit of progress.
-				VehicleManager.Instance.DamageVehicle(num5, 0.025f * (float)(1 + this.Data.Tier) + (float)num3 * 0.01f, false);
+				VehicleManager.Instance.DamageVehicle(HitAngle, 0.025f * (float)(1 + this.Data.Tier) + (float)PlayerProgress * 0.01f, false);
 				this.MissedShotsCombo = 0;
 			}
 			else
 			{
 				this.MissedShotsCombo++;
-				Vector3 position2 = raycastHit.point - 0.5f * raycastHit.normal + UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(0.5f, 1f);
-				TracerLineRenderer.SetPosition(1, position2);
-				int num6 = UnityEngine.Random.Range(0, 5) + 1;
-				SoundManager.Instance.PlayOneShot("Ricochet" + num6, position2, 1f, 1f);
+				Vector3 MissPoint = raycastHit.point - 0.5f * raycastHit.normal + UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(0.5f, 1f);
+				TracerLineRenderer.SetPosition(1, MissPoint);
+				int RicochetId = UnityEngine.Random.Range(0, 5) + 1;
+				SoundManager.Instance.PlayOneShot("Ricochet" + RicochetId, MissPoint, 1f, 1f);
 			}
 		}
 		else
@@ -926,10 +921,10 @@ public class EnemyCharacterHandler : MonoBehaviour
 			{
 				TracerLineRenderer.SetPosition(1, raycastHit.point);
 				DecalManager.CreateDecal("BulletHole", raycastHit.point + raycastHit.normal * 0.05f, Quaternion.LookRotation(raycastHit.normal), raycastHit.transform, false);
-				UnfreezeOnCollision component2 = raycastHit.collider.GetComponent<UnfreezeOnCollision>();
-				if (component2 != null)
+				UnfreezeOnCollision Prop = raycastHit.collider.GetComponent<UnfreezeOnCollision>();
+				if (Prop != null)
 				{
-					component2.OnWeaponAttack(raycastHit.point, 100f, 2f);
+					Prop.OnWeaponAttack(raycastHit.point, 100f, 2f);
 					return;
 				}
 			}
@@ -999,7 +994,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 		{
 			return;
 		}
-		int num = (int)BodyAnimationPart;
+		int Layer = (int)BodyAnimationPart;
 		if (this.SelfAnimation == null || !this.SelfAnimation.isInitialized)
 		{
 			return;
@@ -1008,22 +1003,22 @@ public class EnemyCharacterHandler : MonoBehaviour
 		{
 			// Requesting the clip already on this layer only updates the speed parameter, so the
 			// movement code can call this every frame without restarting walk or run cycles.
-			if (this.AnimationIdPlaying[num] == this.GetAnimationID(AnimationName))
+			if (this.AnimationIdPlaying[Layer] == this.GetAnimationID(AnimationName))
 			{
-				this.SelfAnimation.SetFloat("PlaybackSpeed_Layer" + num, AnimationSpeed);
+				this.SelfAnimation.SetFloat("PlaybackSpeed_Layer" + Layer, AnimationSpeed);
 				return;
 			}
 			// A matching non-empty tag counts as the same action, e.g. "fire_weapon" keeps the
 			// current firing clip and only retunes its speed rather than switching to another
 			// variant.
-			if (AnimationTag != string.Empty && this.AnimationTagPlaying[num] == AnimationTag)
+			if (AnimationTag != string.Empty && this.AnimationTagPlaying[Layer] == AnimationTag)
 			{
-				this.SelfAnimation.SetFloat("PlaybackSpeed_Layer" + num, AnimationSpeed);
+				this.SelfAnimation.SetFloat("PlaybackSpeed_Layer" + Layer, AnimationSpeed);
 				return;
 			}
 			// While a crossfade is pending on this layer, new requests are dropped instead of
 			// queued.
-			if (this.IsLayerCrossFading[num])
+			if (this.IsLayerCrossFading[Layer])
 			{
 				return;
 			}
@@ -1046,23 +1041,23 @@ public class EnemyCharacterHandler : MonoBehaviour
 		// Speed is clamped to 0.1..10, so a zero or huge value (e.g. velocity 0 divided by 1.25)
 		// never freezes or overspeeds the layer.
 		AnimationSpeed = Mathf.Clamp(AnimationSpeed, 0.1f, 10f);
-		this.SelfAnimation.SetFloat("PlaybackSpeed_Layer" + num, AnimationSpeed);
-		this.AnimationIdPlaying[num] = this.GetAnimationID(AnimationName);
-		this.AnimationTagPlaying[num] = AnimationTag;
+		this.SelfAnimation.SetFloat("PlaybackSpeed_Layer" + Layer, AnimationSpeed);
+		this.AnimationIdPlaying[Layer] = this.GetAnimationID(AnimationName);
+		this.AnimationTagPlaying[Layer] = AnimationTag;
 		// If a clip is already marked playing, the new one is crossfaded and the coroutine starts
 		// the end watcher. Otherwise it is played at once and watched directly.
-		if (this.IsAnimationPlaying[num])
+		if (this.IsAnimationPlaying[Layer])
 		{
-			this.IsAnimationPlaying[num] = true;
-			this.IsLayerCrossFading[num] = true;
-			base.StartCoroutine(this.WaitForCrossFade(num));
+			this.IsAnimationPlaying[Layer] = true;
+			this.IsLayerCrossFading[Layer] = true;
+			base.StartCoroutine(this.WaitForCrossFade(Layer));
 		}
 		else
 		{
-			this.IsAnimationPlaying[num] = true;
-			this.IsLayerCrossFading[num] = false;
-			this.SelfAnimation.Play(AnimationName, num);
-			base.StartCoroutine(this.WaitForAnimationToEnd(num));
+			this.IsAnimationPlaying[Layer] = true;
+			this.IsLayerCrossFading[Layer] = false;
+			this.SelfAnimation.Play(AnimationName, Layer);
+			base.StartCoroutine(this.WaitForAnimationToEnd(Layer));
 		}
 	}
 
