@@ -1,8 +1,6 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 public class EnemyCharacterHandler : MonoBehaviour
 {
@@ -93,10 +91,6 @@ public class EnemyCharacterHandler : MonoBehaviour
 		// The layer names must exist in project settings, because NameToLayer returns -1 for an
 		// unknown name.
 		NGUITools.SetLayer(base.gameObject, (!WantRagdoll) ? LayerMask.NameToLayer(this.EnemyLayer) : LayerMask.NameToLayer(this.EnemyRagdollLayer));
-	}
-
-	public EnemyCharacterHandler()
-	{
 	}
 
 	private void Awake()
@@ -347,7 +341,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 			{
 				this.Data.RemainingHealth -= Damage;
 			}
-			EnemyCharacterManager.Instance.SetEnemyHPBar((float)this.Data.RemainingHealth / (float)this.Data.TotalHealth);
+			EnemyCharacterManager.Instance.SetEnemyHPBar((float)this.Data.RemainingHealth / this.Data.TotalHealth);
 			SoundManager.Instance.PlayOneShot("SoldierHit" + (UnityEngine.Random.Range(0, 3) + 1), base.transform, Vector3.zero, 1f, 1f);
 			if (this.Data.RemainingHealth <= 0)
 			{
@@ -789,7 +783,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 		// Hit chance falls off with distance. The falloff range is 50 + 20 × tier + 2 × missed
 		// shots, and the first 5 m always count as a sure hit. Example: tier 1 with 0 misses gives
 		// a range of 70, so at 40 m the chance is 1 − 35/70 = 0.5.
-		float FalloffRange = 50f + (float)this.Data.Tier * 20f + (float)this.MissedShotsCombo * 2f;
+		float FalloffRange = 50f + this.Data.Tier * 20f + this.MissedShotsCombo * 2f;
 		float HitChance = 1f - Mathf.Clamp(TargetDistance - 5f, 0f, FalloffRange) / FalloffRange;
 		// Player progress, meaning completed jobs minus failed jobs clamped to 0..40, raises the
 		// damage dealt.
@@ -801,7 +795,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 			if (UnityEngine.Random.value <= HitChance * 1.5f)
 			{
 				TracerLineRenderer.SetPosition(1, raycastHit.point);
-				PoliceMissionManager.Instance.EscortMissionData[PoliceMissionManager.Instance.ActiveMissionId].CarAnimation.AgentScript.OnWeaponAttack(0.5f + (float)this.Data.Tier * 0.5f + (float)PlayerProgress * 0.05f);
+				PoliceMissionManager.Instance.EscortMissionData[PoliceMissionManager.Instance.ActiveMissionId].CarAnimation.AgentScript.OnWeaponAttack(0.5f + this.Data.Tier * 0.5f + PlayerProgress * 0.05f);
 				this.MissedShotsCombo = 0;
 				return;
 			}
@@ -848,7 +842,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 		{
 			TargetDistance = Vector3.Distance(base.transform.position, VehicleManager.Instance.GetActiveVehicle().Container.transform.position);
 		}
-		float FalloffRange = 50f + (float)this.Data.Tier * 20f + (float)this.MissedShotsCombo * 2f;
+		float FalloffRange = 50f + this.Data.Tier * 20f + this.MissedShotsCombo * 2f;
 		float HitChance = 1f - Mathf.Clamp(TargetDistance - 5f, 0f, FalloffRange) / FalloffRange;
 		int PlayerProgress = Mathf.Clamp(PoliceMissionManager.Instance.TotalJobsCompleted - PoliceMissionManager.Instance.TotalJobsFailed, 0, 40);
 		if (!GameManager.Instance.IsInVehicleMode)
@@ -860,7 +854,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 					TracerLineRenderer.SetPosition(1, raycastHit.point);
 					// On foot, the damage is 1–3 plus 0.75 per unit of progress plus the tier.
 					// Example: tier 2 with progress 10 gives 10.5–12.5.
-					PlayerManager.Instance.DamagePlayer(UnityEngine.Random.Range(1f, 3f) + (float)PlayerProgress * 0.75f + (float)this.Data.Tier * 1f, false, FuelManager.DamageReasons.ShotByAI);
+					PlayerManager.Instance.DamagePlayer(UnityEngine.Random.Range(1f, 3f) + PlayerProgress * 0.75f + this.Data.Tier * 1f, false, FuelManager.DamageReasons.ShotByAI);
 					this.MissedShotsCombo = 0;
 					return;
 				}
@@ -902,7 +896,7 @@ public class EnemyCharacterHandler : MonoBehaviour
 					HitAngle = Mathf.Abs(HitAngle);
 				}
 				// Vehicle damage is 0.025 × (tier + 1) plus 0.01 per unit of progress.
-				VehicleManager.Instance.DamageVehicle(HitAngle, 0.025f * (float)(1 + this.Data.Tier) + (float)PlayerProgress * 0.01f, false);
+				VehicleManager.Instance.DamageVehicle(HitAngle, 0.025f * (1 + this.Data.Tier) + PlayerProgress * 0.01f, false);
 				this.MissedShotsCombo = 0;
 			}
 			else

@@ -146,8 +146,3 @@ namespace UnityEngine
 		}
 	}
 }
-
-// EnemyCharacterHandler imports this namespace; nothing in it is used
-namespace UnityEngine.Rendering
-{
-}
