@@ -1584,15 +1584,13 @@ public class VehicleManager : MonoBehaviour
             
             if (LastVehicleId >= 0)
             {
-                // OldVehicle and NewVehicle are named the other way round: OldVehicle is the newly
-                // active entry, and NewVehicle is the previously active one, which is now hidden.
-                VehicleData OldVehicle = GetActiveVehicle();
-                VehicleData NewVehicle = Vehicles[LastVehicleId];
-                NewVehicle.Container.SetActive(false);
+                VehicleData NewVehicle = GetActiveVehicle();
+                VehicleData LastVehicle = Vehicles[LastVehicleId];
+                LastVehicle.Container.SetActive(false);
 
                 if (ChangePos)
                 {
-                    SpawnVehicle(OldVehicle, NewVehicle.Container.transform.position, NewVehicle.Container.transform.rotation);
+                    SpawnVehicle(NewVehicle, LastVehicle.Container.transform.position, LastVehicle.Container.transform.rotation);
                     RestoreVehicleDamage(NewVehicleId);
                 }
             }
