@@ -31,11 +31,11 @@ public class BikeAnimation : MonoBehaviour
 		SelfAnimator = Player.GetComponent<Animator>();
 		SelfPosition = Player.localPosition;
 		SelfRotation = Player.localRotation;
-		DisableRagdoll (false);
+		SetRagdollActive (false);
 		BikeRigidbody = SelfBike.GetComponent<Rigidbody>();
 	}
 
-	public void OnBikeCrash(Collision CollisionData, bool HigherSenstivity = false){
+	public void OnBikeCrash(Collision CollisionData, bool HigherSensitivity = false){
 		// Velocities are captured before physics resolves the hit so DoCrash can hand the
 		// pre-impact motion to the ragdoll.
 		CrashVelocity = BikeRigidbody.velocity;
@@ -52,7 +52,7 @@ public class BikeAnimation : MonoBehaviour
 			// Uses the animator Speed, which is negative when reversing, so a crash in reverse
 			// compares against a signed value. Higher sensitivity raises the baseline by 25%,
 			// making the drop easier to reach.
-			CrashSpeed = Speed * (HigherSenstivity == true ? (1.25f) : 1);
+			CrashSpeed = Speed * (HigherSensitivity == true ? (1.25f) : 1);
 			FramesSinceCrash = 0;
 			IsEvaluatingCrash = true;
 		}
@@ -90,7 +90,7 @@ public class BikeAnimation : MonoBehaviour
 			Player.SetParent (null);
 		}
 
-		DisableRagdoll(true);
+		SetRagdollActive(true);
 		SelfAnimator.enabled = false;
 		BikeScript.Crashed = true;
 		Timer = RestTime;
@@ -119,7 +119,7 @@ public class BikeAnimation : MonoBehaviour
 		Timer = 0;
 
 		SelfAnimator.enabled = true;
-		DisableRagdoll(false);
+		SetRagdollActive(false);
 
 		GameManager.Instance.SetVehicleMode (false, Player);
 
@@ -132,7 +132,7 @@ public class BikeAnimation : MonoBehaviour
 	public void Cleanup(){
 		if (SelfAnimator == null) return;
 		SelfAnimator.enabled = true;
-		DisableRagdoll(false);
+		SetRagdollActive(false);
 
 		if (Player.transform.parent != BikeScript.BikeSettings.MainBody.transform) {
 			Player.SetParent (BikeScript.BikeSettings.MainBody.transform);
@@ -244,7 +244,7 @@ public class BikeAnimation : MonoBehaviour
 	/// so it rides with the bike. Depenetration is capped at 1 to avoid violent pops out of
 	/// overlap.
 	/// </summary>
-	void DisableRagdoll(bool Active)
+	void SetRagdollActive(bool Active)
 	{
 		Rigidbody[] Rigidbodies = Player.GetComponentsInChildren<Rigidbody>();
 
