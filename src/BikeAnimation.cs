@@ -52,7 +52,7 @@ public class BikeAnimation : MonoBehaviour
 			// Uses the animator Speed, which is negative when reversing, so a crash in reverse
 			// compares against a signed value. Higher sensitivity raises the baseline by 25%,
 			// making the drop easier to reach.
-			CrashSpeed = Speed * (HigherSensitivity == true ? (1.25f) : 1);
+			CrashSpeed = Speed * (HigherSensitivity ? 1.25f : 1);
 			FramesSinceCrash = 0;
 			IsEvaluatingCrash = true;
 		}

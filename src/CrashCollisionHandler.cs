@@ -62,6 +62,6 @@ public class CrashCollisionHandler : MonoBehaviour
 	void Update()
 	{
 		// The bike counts as grounded only while the counter is above zero.
-		SelfBikeControl.BikeTouchingGround = ( TotalWorldCollisions > 0 ) ? true : false;
+		SelfBikeControl.BikeTouchingGround = ( TotalWorldCollisions > 0 );
 	}
 }

@@ -2152,7 +2152,7 @@ public class VehicleManager : MonoBehaviour
         byte[] NewByte = new byte[1];
 
         // Mathf.Sign returns 1 for zero, so 0 is stored as positive.
-        BitArray.Set(0, Mathf.Sign(InFloat) == 1.0f ? true : false);
+        BitArray.Set(0, Mathf.Sign(InFloat) == 1.0f);
         // The scale is 254, but the seven magnitude bits only reach 127 (64+32+...+1), so any
         // input above about half of MaxValue saturates. Example: 1.0 with MaxValue 5 gives
         // round(254*0.2)=51, which is stored exactly; 3.0 gives 152, which is stored as 127.
@@ -2188,7 +2188,7 @@ public class VehicleManager : MonoBehaviour
             ShiftValue += BitArray.Get(i) ? BinaryMultiTable[i - 1] : 0;
         }
 
-        float InValue = ((float)ShiftValue / 254.0f) * MaxValue;
+        float InValue = (ShiftValue / 254.0f) * MaxValue;
         InValue *= BitArray.Get(0) ? 1.0f : -1.0f;
         return InValue;
     }
