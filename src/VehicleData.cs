@@ -27,10 +27,10 @@ public class VehicleData
 	public Transform VehicleSelectLockOverlay;
 	public Renderer PlayerModelRenderer;
 	public Renderer VehicleBodyRenderer;
-	// Unset until SpawnVehicle captures the original materials and the particle modules
+	// Unset until SpawnVehicle captures the original materials
 	public List<Material> VehicleBodyMaterials;
 
-	// Damage effects (the modules are cached when the vehicle is spawned)
+	// Damage effects (the modules are cached at start and when the vehicle is spawned)
 	public ParticleSystem DamageSmoke;
 	public ParticleSystem DamageFire;
 	public GameObject DamageExplosion;
